@@ -46,6 +46,7 @@ namespace Screen_Edge_Task_Switcher
 			switchWindow.setTitle("Switch Window");
 			switchWindow.setText("Switch Window", "");
 			setBestPositions();
+			switchWindow.startTimer();
 			// Adding WS_EX_TOOLWINDOW keeps this form out of the taskbar and the Alt+Tab list.
 			int windowStyle = GetWindowLong(Handle, GWL_EXSTYLE);
 			SetWindowLong(Handle, GWL_EXSTYLE, windowStyle|(int)ExtendedWindowStyleFlags.WS_EX_TOOLWINDOW);
