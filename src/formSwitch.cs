@@ -151,9 +151,7 @@ namespace Screen_Edge_Task_Switcher
 					picArrowRight.Visible = true;
 					break;
 				case position.Left:
-					// The Left arrow is centred using the Right arrow's height, which holds only
-					// while both images are the same size.
-					picArrowLeft.Top = this.Height / 2 - picArrowRight.Height/2;
+					picArrowLeft.Top = this.Height / 2 - picArrowLeft.Height/2;
 					picArrowLeft.Left = this.Width / 2 - picArrowLeft.Width/2;
 					picArrowLeft.Visible = true;
 					break;

@@ -98,9 +98,8 @@ namespace Screen_Edge_Task_Switcher
 		}
 		private void displaySwitchToWindow(uint windowHandle){
 			System.Text.StringBuilder sb = new System.Text.StringBuilder(1024);
-			// MaxCapacity is the StringBuilder's maximum, not the 1024 allocated, so the passed
-			// limit can exceed the buffer.
-			GetWindowTextA( windowHandle, sb, (uint)sb.MaxCapacity);
+			// Capacity is the 1024 allocated, so the title read never exceeds the buffer.
+			GetWindowTextA( windowHandle, sb, (uint)sb.Capacity);
 			labelValue.Text = sb.ToString();	
 		}
 		protected override void tickCursorAtEdge(object sender, System.EventArgs e) {
