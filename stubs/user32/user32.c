@@ -165,7 +165,7 @@ static char *title(Window w)
 	unsigned long count, after;
 	unsigned char *data = NULL;
 	char *name = NULL;
-	if (XGetWindowProperty(display(), w, atom("_NET_WM_NAME"), 0, 1 << 16, False, atom("UTF8_STRING"), &actualType, &format, &count, &after, &data) == Success && data && format == 8)
+	if (XGetWindowProperty(display(), w, atom("_NET_WM_NAME"), 0, 1 << 16, False, AnyPropertyType, &actualType, &format, &count, &after, &data) == Success && data && format == 8 && count)
 		return (char *)data;
 	if (data)
 		XFree(data);
