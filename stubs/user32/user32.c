@@ -311,9 +311,11 @@ uint32_t IsIconic(uint32_t hwnd)
 	return isIconic(hwnd);
 }
 
+/* As on Windows, a minimized window is not restored by this; the window manager would. */
 uint32_t SetForegroundWindow(uint32_t hwnd)
 {
-	activate(hwnd);
+	if (!isIconic(hwnd))
+		activate(hwnd);
 	return 1;
 }
 
