@@ -136,15 +136,18 @@ static Window *zOrder(unsigned long *count)
 	Window rootReturn, parent, *frames = NULL, *order;
 	unsigned int frameCount, f;
 	unsigned long clientCount, c;
-	Window *clients = clientList(&clientCount);
+	Window *clients = clientList(&clientCount), *clientFrames = malloc((clientCount + 1) * sizeof(Window));
 	*count = 0;
 	order = malloc((clientCount + 1) * sizeof(Window));
+	for (c = 0; c < clientCount; c++)
+		clientFrames[c] = frameOf(clients[c]);
 	if (clients && XQueryTree(display(), root(), &rootReturn, &parent, &frames, &frameCount)) {
 		for (f = frameCount; f-- > 0;)
 			for (c = 0; c < clientCount; c++)
-				if (frameOf(clients[c]) == frames[f])
+				if (clientFrames[c] == frames[f])
 					order[(*count)++] = clients[c];
 	}
+	free(clientFrames);
 	if (frames)
 		XFree(frames);
 	if (clients)
