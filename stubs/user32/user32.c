@@ -215,10 +215,11 @@ uint32_t GetWindowLongA(uint32_t hwnd, int index)
 int SetWindowLong(void *hwnd, int index, int64_t value)
 {
 	Window w = topLevel((Window)hwnd);
-	int previous = (int)windowLong(w, index);
+	int previous;
 	unsigned long stored = (uint32_t)value;
 	if (!styleProperty(index))
 		return 0;
+	previous = (int)windowLong(w, index);
 	XChangeProperty(display(), w, atom(styleProperty(index)), XA_CARDINAL, 32, PropModeReplace, (unsigned char *)&stored, 1);
 	XFlush(display());
 	return previous;
