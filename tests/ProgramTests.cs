@@ -35,11 +35,11 @@ namespace Screen_Edge_Task_Switcher.Tests
 		public void startParksTheStripAtTheFreeEdge(){
 			Process program = Process.Start("mono", "\"" + typeof(formHidden).Assembly.Location + "\"");
 			try {
-				Assert.True(pumpUntil(() => xdotool("search --name \"^Switch Window$\"") != "", 15000), "no strip");
+				Assert.True(pumpUntil(() => search("Switch Window") != "", 15000), "no strip");
 				// The strip is shown by its own constructor before formHidden places it: let that settle.
 				System.Threading.Thread.Sleep(1000);
 				Assert.Contains($"X={area.Left + 20}\nY={area.Top - 1}\nWIDTH={area.Width - 40}\nHEIGHT={Math.Max(2, SystemInformation.MinimumWindowSize.Height)}\n",
-					xdotool("search --name \"^Switch Window$\" getwindowgeometry --shell"));
+					xdotool($"getwindowgeometry --shell {xid("Switch Window")}"));
 				Assert.Contains("= " + (uint)(0.01 * uint.MaxValue), xprop("Switch Window", "_NET_WM_WINDOW_OPACITY"));
 			} finally {
 				program.Kill();
@@ -113,7 +113,7 @@ namespace Screen_Edge_Task_Switcher.Tests
 			PictureBox arrow = (PictureBox)member(strip, "picArrow" + edge);
 			Assert.Equal(new Point(parked.Width / 2 - arrow.Width / 2, parked.Height / 2 - arrow.Height / 2), arrow.Location);
 
-			Assert.True(pumpUntil(() => xdotool("search --name \"^Switch Window$\"") != ""), "strip not mapped");
+			Assert.True(pumpUntil(() => search("Switch Window") != ""), "strip not mapped");
 			member(strip, "mouseEnter", strip, EventArgs.Empty);
 			Rectangle slidIn = strip.Bounds;
 			Assert.Equal(new[] { area.Top, area.Right, area.Bottom, area.Left }[(int)edge], new[] { slidIn.Top, slidIn.Right, slidIn.Bottom, slidIn.Left }[(int)edge]);
@@ -190,7 +190,7 @@ namespace Screen_Edge_Task_Switcher.Tests
 			Form window = new Form { Text = title, Owner = owner, StartPosition = FormStartPosition.Manual, Bounds = new Rectangle(300, 200, 400, 200) };
 			forms.Add(window);
 			window.Show();
-			Assert.True(pumpUntil(() => xdotool($"search --name \"^{title}$\"") != ""), "not mapped: " + title);
+			Assert.True(pumpUntil(() => search(title) != ""), "not mapped: " + title);
 			return window;
 		}
 		private static void activate(string title){
@@ -233,8 +233,11 @@ namespace Screen_Edge_Task_Switcher.Tests
 			}
 			return true;
 		}
+		private static string search(string title){
+			return xdotool($"search --name \"^{title}$\"");
+		}
 		private static uint xid(string title){
-			return uint.Parse(xdotool($"search --name \"^{title}$\""));
+			return uint.Parse(search(title));
 		}
 		private static string activeTitle(){
 			return xdotool("getactivewindow getwindowname");
