@@ -10,7 +10,7 @@ namespace Screen_Edge_Task_Switcher
 	public class formHidden : Form
 	{
 		[DllImport("User32")] public static extern int GetWindowLong(IntPtr hwnd,int nIndex);
-		[DllImport("User32")] public static extern int SetWindowLong(IntPtr hwnd,int nIndex, long value);
+		[DllImport("User32")] public static extern int SetWindowLong(IntPtr hwnd,int nIndex, int value);
 		public const int GWL_STYLE = -16, GWL_EXSTYLE=-20;
 		[Flags] public enum WindowStyleFlags: uint
 		{

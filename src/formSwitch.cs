@@ -8,7 +8,7 @@ namespace Screen_Edge_Task_Switcher
 	public partial class formSwitch : System.Windows.Forms.Form
 	{
 		[DllImport("User32")] private static extern int GetWindowLong(IntPtr hwnd,int nIndex);
-		[DllImport("User32")] private static extern int SetWindowLong(IntPtr hwnd,int nIndex, long value);
+		[DllImport("User32")] private static extern int SetWindowLong(IntPtr hwnd,int nIndex, int value);
 		private const int  WS_EX_TOOLWINDOW = 0x00000080, GWL_STYLE = -16, GWL_EXSTYLE=-20;
 
 		private System.ComponentModel.IContainer components;

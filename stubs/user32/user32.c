@@ -212,7 +212,7 @@ uint32_t GetWindowLongA(uint32_t hwnd, int index)
 	return windowLong(topLevel(hwnd), index);
 }
 
-int SetWindowLong(void *hwnd, int index, int64_t value)
+int SetWindowLong(void *hwnd, int index, int value)
 {
 	Window w = topLevel((Window)hwnd);
 	int previous;
