@@ -54,8 +54,10 @@ namespace Screen_Edge_Task_Switcher
 				} 
 				cur_wnd = GetWindow(cur_wnd, 2);
 			}
-			// Drops the last collected window; with an empty list RemoveAt(-1) throws.
-			hWnds.RemoveAt(hWnds.Count-1);
+			// Drops the last collected window, where there is one.
+			if(hWnds.Count > 0){
+				hWnds.RemoveAt(hWnds.Count-1);
+			}
 			// Wraps tabTo to 0 when it runs past the end, so the first window is chosen.
 			if(tabTo >= hWnds.Count){
 				tabTo = 0;
@@ -67,7 +69,7 @@ namespace Screen_Edge_Task_Switcher
 			return ((GetWindowLongA(handle, GWL_STYLE)& WS_EX_TOOLWINDOW)) == WS_EX_TOOLWINDOW;
 		}
 		protected override void click(object sender, System.EventArgs e) {
-			if(windows.Count < tabTo){
+			if(windows.Count <= tabTo){
 				Console.WriteLine("Error, no window to tab to");
 				return;
 			}
@@ -93,7 +95,8 @@ namespace Screen_Edge_Task_Switcher
 		private void getWindows(){
 			// read the windows in and get the name of the next
 			windows = getTaskList();
-			uint windowHandle = (uint)windows[tabTo];
+			// With no window to switch to, handle 0 gives an empty title.
+			uint windowHandle = windows.Count > 0 ? (uint)windows[tabTo] : 0;
 			displaySwitchToWindow(windowHandle);
 		}
 		private void displaySwitchToWindow(uint windowHandle){
