@@ -20,7 +20,7 @@ namespace Screen_Edge_Task_Switcher
 		[DllImport("User32")] public static extern uint GetForegroundWindow();
 		[DllImport("User32")] public static extern uint GetActiveWindow();
 		[DllImport("User32")] public static extern uint ShowWindow(uint hWnd, int nCmdShow);
-		public const int WM_GETICON = 127, ICON_BIG = 1, GWL_HWNDPARENT = -8, GWL_STYLE = -16, WS_EX_TOOLWINDOW = 0x00000080, SW_RESTORE = 9;
+		public const int WM_GETICON = 127, ICON_BIG = 1, GWL_HWNDPARENT = -8, GWL_STYLE = -16, GWL_EXSTYLE = -20, WS_EX_TOOLWINDOW = 0x00000080, SW_RESTORE = 9;
 		private int tabTo = 0;
 		private ArrayList windows;
 		private uint currentlyActiveWindow = 0;
@@ -66,7 +66,7 @@ namespace Screen_Edge_Task_Switcher
 
 		}
 		private bool isToolWindow(uint handle){
-			return ((GetWindowLongA(handle, GWL_STYLE)& WS_EX_TOOLWINDOW)) == WS_EX_TOOLWINDOW;
+			return ((GetWindowLongA(handle, GWL_EXSTYLE)& WS_EX_TOOLWINDOW)) == WS_EX_TOOLWINDOW;
 		}
 		protected override void click(object sender, System.EventArgs e) {
 			if(windows.Count <= tabTo){

@@ -120,20 +120,26 @@ namespace Screen_Edge_Task_Switcher.Tests
 		}
 
 		[Fact]
-		public void theNextWindowSkipsInvisibleAndOwnedWindowsAndWrapsToTheFirst(){
+		public void theNextWindowSkipsInvisibleOwnedAndToolWindowsAndWrapsToTheFirst(){
+			formSwitchWindow strip = newStrip(position.Top);
+			// With no window to switch to, hover shows no title and a click switches to none.
+			member(strip, "mouseEnter", strip, EventArgs.Empty);
+			Assert.Equal("", label(strip));
+			member(strip, "click", strip, EventArgs.Empty);
+
 			openWindow("Window B");
 			Form windowA = openWindow("Window A");
 			openWindow("Owned by A", windowA);
+			openWindow("Owned by the strip", strip);
 			openWindow("Hidden");
 			// A listed window that is not visible: its frame is unmapped behind the window manager's back.
 			string frame = Regex.Match(run("xwininfo", $"-tree -id {xid("Hidden")}"), "Parent window id: (0x[0-9a-f]+)").Groups[1].Value;
 			xdotool($"windowunmap --sync {frame}");
 			activate("Window A");
-			formSwitchWindow strip = newStrip(position.Top);
 
 			member(strip, "currentlyActiveWindow", xid("Window A"));
 			ArrayList windows = (ArrayList)member(strip, "getTaskList");
-			Assert.Equal(new[] { "Switch Window", "Window A", "Window B" }, windows.Cast<uint>().Select(handle => xdotool($"getwindowname {handle}")));
+			Assert.Equal(new[] { "Owned by the strip", "Window A", "Window B" }, windows.Cast<uint>().Select(handle => xdotool($"getwindowname {handle}")));
 			Assert.Equal(2, member(strip, "tabTo"));
 
 			member(strip, "currentlyActiveWindow", xid("Window B"));
