@@ -84,8 +84,8 @@ namespace Screen_Edge_Task_Switcher.Tests
 				formSwitchWindow strip = (formSwitchWindow)member(program, "switchWindow");
 				xdotool($"mousemove {area.Left + 100} {area.Top}");
 				Assert.True(pumpUntil(() => label(strip) == "Window B"), "label: " + label(strip));
-				windowB.Text = "Window B renamed";
-				Assert.True(pumpUntil(() => label(strip) == "Window B renamed"), "label: " + label(strip));
+				windowB.Text = "Window B renamed" + new string('.', 2000);
+				Assert.True(pumpUntil(() => label(strip) == windowB.Text.Substring(0, 1023)), "label: " + label(strip).Length);
 			});
 		}
 
