@@ -107,14 +107,26 @@ static Window parentOf(Window w)
 	return parent;
 }
 
+/* Whether the application set WM_PROTOCOLS on w, as it does on its own windows and a window
+   manager does not on its frames. */
+static int hasProtocols(Window w)
+{
+	Atom *protocols = NULL;
+	int count = 0, found = XGetWMProtocols(display(), w, &protocols, &count);
+	if (protocols)
+		XFree(protocols);
+	return found;
+}
+
 /* The top-level window that holds w: the client it lies in (Mono's Form.Handle is an inner
-   window), or, where no client holds it (a form not shown yet), its ancestor below the root. */
+   window), or, where no client holds it yet (a form not shown, or one the window manager is
+   still taking in), its highest ancestor below the root or the frame. */
 static Window topLevel(Window w)
 {
 	Window parent;
 	while (w && w != root() && !isClient(w)) {
 		parent = parentOf(w);
-		if (parent == root() || parent == 0)
+		if (parent == root() || parent == 0 || !hasProtocols(parent))
 			break;
 		w = parent;
 	}
