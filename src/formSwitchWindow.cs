@@ -66,7 +66,7 @@ namespace Screen_Edge_Task_Switcher
 
 		}
 		private bool isToolWindow(uint handle){
-			return ((GetWindowLongA(handle, GWL_EXSTYLE)& WS_EX_TOOLWINDOW)) == WS_EX_TOOLWINDOW;
+			return (GetWindowLongA(handle, GWL_EXSTYLE)& WS_EX_TOOLWINDOW) == WS_EX_TOOLWINDOW;
 		}
 		protected override void click(object sender, System.EventArgs e) {
 			if(windows.Count <= tabTo){
